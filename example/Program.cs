@@ -38,6 +38,7 @@ namespace Example
                 Console.WriteLine(filter.Name + ": " + string.Format(types.GetFilterTypeDef(filter.FullName), "'value'"));
             }
 
+            JsonNetFormatter.Instance.KnownTypes.Add(typeof(Grant));
             var grant = new Grant { Resource = "Model", Action = "Read", Until = new DateTime(2027, 1, 1) };
             var content = new ObjectContent<Grant>(grant, JsonNetFormatter.Instance);
             Console.WriteLine(content.Headers.ContentType + ": " + content.ReadAsStringAsync().Result);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Formatting;
@@ -6,6 +7,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 using System.Runtime.Serialization.Formatters;
 
 namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
@@ -37,6 +39,8 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
             Settings.NullValueHandling = NullValueHandling.Ignore;
             Settings.TypeNameAssemblyFormat = FormatterAssemblyStyle.Simple;
             Settings.TypeNameHandling = TypeNameHandling.Objects;
+            KnownTypes = new List<Type>();
+            Settings.SerializationBinder = new KnownTypesBinder(KnownTypes);
 
             Settings.Converters.Add(new IsoDateTimeConverter());
             // only application/json is supported.
@@ -44,6 +48,9 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
         }
 
         public JsonSerializerSettings Settings { get; private set; }
+
+        /// <summary>The only types that a $type read from JSON may name; the caller adds its own.</summary>
+        public List<Type> KnownTypes { get; private set; }
 
         /// <summary>Serializes the specified System.Object and writes to a new JSON formatted string</summary>
         public string Serialize(object o)
@@ -124,12 +131,34 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
             System.Threading.Tasks.Task task = System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 string resampleStr = (string)Serialize(value);
-                byte[] buf = Encoding.Default.GetBytes(resampleStr);
+                byte[] buf = Encoding.UTF8.GetBytes(resampleStr);
                 writeStream.Write(buf, 0, buf.Length);
                 writeStream.Flush();
             });
 
             return task;
+        }
+
+        /// <summary>
+        /// Binds a $type only to one of the known types, so the JSON cannot choose any other type to create.
+        /// </summary>
+        class KnownTypesBinder : DefaultSerializationBinder
+        {
+            readonly List<Type> mKnownTypes;
+
+            public KnownTypesBinder(List<Type> knownTypes)
+            {
+                mKnownTypes = knownTypes;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = base.BindToType(assemblyName, typeName);
+                if (!mKnownTypes.Contains(type))
+                    throw new JsonSerializationException("Type " + typeName + " is not a known type.");
+
+                return type;
+            }
         }
     }
 }

@@ -4,11 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Formatting;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using Autodesk.RevitServer.Enterprise.Authorization.ClientServer;
 using Autodesk.RevitServer.Enterprise.Authorization.ClientServer.Configuration;
 using Autodesk.RevitServer.Enterprise.Authorization.ClientServer.Managers;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Authorization.ClientServer.Tests
@@ -18,6 +20,12 @@ namespace Authorization.ClientServer.Tests
         public string Name { get; set; }
         public string Note { get; set; }
         public DateTime When { get; set; }
+
+        [ModuleInitializer]
+        internal static void RegisterAsKnownType()
+        {
+            JsonNetFormatter.Instance.KnownTypes.Add(typeof(Sample));
+        }
     }
 
     public class JsonTests
@@ -47,6 +55,14 @@ namespace Authorization.ClientServer.Tests
             var sample = Assert.IsType<Sample>(read);
             Assert.Equal(Value.Name, sample.Name);
             Assert.Equal(Value.When, sample.When);
+        }
+
+        [Fact]
+        public void DeserializeRefusesTypeThatIsNotKnown()
+        {
+            string json = JsonNetFormatter.Instance.Serialize(new Dictionary<string, string> { ["Name"] = "model" });
+
+            Assert.Throws<JsonSerializationException>(() => JsonNetFormatter.Instance.Deserialize(typeof(object), ToStream(json)));
         }
 
         [Fact]
