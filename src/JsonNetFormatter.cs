@@ -64,9 +64,7 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
             JsonReader reader = new JsonTextReader(sr);
 
             JsonSerializer serializer = JsonSerializer.Create(Settings);
-            var obj = serializer.Deserialize(reader, type);
-
-            return obj;
+            return serializer.Deserialize(reader, type);
         }
 
         public T Deserialize<T>(Stream stream)
@@ -75,9 +73,7 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
             JsonReader reader = new JsonTextReader(sr);
 
             JsonSerializer serializer = JsonSerializer.Create(Settings);
-            var obj = serializer.Deserialize<T>(reader);
-
-            return obj;
+            return serializer.Deserialize<T>(reader);
         }
 
         /// <summary>
@@ -106,16 +102,7 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
         /// <returns>returns a task that will return us our de-serialized object</returns>
         public override System.Threading.Tasks.Task<object> ReadFromStreamAsync(Type type, Stream readStream, HttpContent content, IFormatterLogger formatterLogger)
         {
-            try
-            {
-                System.Threading.Tasks.Task<object> task = System.Threading.Tasks.Task<object>.Factory.StartNew(() => { return Deserialize(type, readStream); });
-                return task;
-            }
-            catch (Exception ex)
-            {
-                ex.Message.Contains("w");
-                throw;
-            }
+            return System.Threading.Tasks.Task<object>.Factory.StartNew(() => { return Deserialize(type, readStream); });
         }
         /// <summary>
         /// Functionality to serialize the observer structure for the stream
@@ -128,15 +115,12 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer
         /// <returns>returns a task that will do our serialize operation</returns>
         public override System.Threading.Tasks.Task WriteToStreamAsync(Type type, object value, Stream writeStream, HttpContent content, System.Net.TransportContext transportContext)
         {
-            System.Threading.Tasks.Task task = System.Threading.Tasks.Task.Factory.StartNew(() =>
+            return System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
-                string resampleStr = (string)Serialize(value);
-                byte[] buf = Encoding.UTF8.GetBytes(resampleStr);
+                byte[] buf = Encoding.UTF8.GetBytes(Serialize(value));
                 writeStream.Write(buf, 0, buf.Length);
                 writeStream.Flush();
             });
-
-            return task;
         }
 
         /// <summary>
