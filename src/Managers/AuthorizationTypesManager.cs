@@ -42,8 +42,8 @@ namespace Autodesk.RevitServer.Enterprise.Authorization.ClientServer.Managers
                 {
                     string[] types = filterType.Split(',');
                     string type = types[0];
-                    string aseembly = types[1];
-                    Assembly assembly = Assembly.Load(aseembly.Trim());
+                    string assemblyName = types[1];
+                    Assembly assembly = Assembly.Load(assemblyName.Trim());
                     Type filterClass = assembly.GetType(type.Trim());
 
                     Object o = Activator.CreateInstance(filterClass);
